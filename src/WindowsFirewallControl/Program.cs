@@ -16,6 +16,7 @@ namespace WindowsFirewallControl
 
         private static void Main()
         {
+            Costura.AssemblyLoader.Attach();
             WindowsVersion = Version.GetWindowsVersion();
             ServiceBase.Run(new ServiceBase[] { new Service() });
         }

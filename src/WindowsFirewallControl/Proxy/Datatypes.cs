@@ -1,4 +1,4 @@
-namespace WindowsFirewallControl.Proxy
+namespace WindowsFirewallControl
 {
     /// <summary>
     /// Same flag values as Converters.IntToLocation. All is int.MaxValue, not 7.

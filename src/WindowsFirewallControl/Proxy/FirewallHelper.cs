@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WindowsFirewallControl.Proxy;
 
-namespace WindowsFirewallControl.Proxy
+namespace WindowsFirewallControl
 {
     /// <summary>
     /// Represents a type of network connection for the purpose of filtering the Firewall Rule List.

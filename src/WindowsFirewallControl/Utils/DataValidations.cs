@@ -81,7 +81,11 @@ namespace WindowsFirewallControl.Utils
         internal static bool IsLocationInRange(int connectionLocation, int ruleLocation)
         {
             // Locations act as bit values 1, 2 and 4. A rule value of 3, 5 or 6 combines two of
-            // them, e.g. 5 = 1 | 4. Any other connection value returns false.
+            // them, e.g. 5 = 1 | 4; All (7 or int.MaxValue) holds every one. Any other connection
+            // value returns false.
+            if (ruleLocation == 7 || ruleLocation == int.MaxValue)
+                return connectionLocation == 1 || connectionLocation == 2 || connectionLocation == 4;
+
             switch (connectionLocation)
             {
                 case 1:

@@ -81,7 +81,7 @@ namespace WindowsFirewallControl.Utils
             }
             catch (Exception exception)
             {
-                Log.Warning(203, "Message: Failed to retrieve the Installation ID using WMI.",
+                Logger.Log.Warning(203, "Message: Failed to retrieve the Installation ID using WMI.",
                     $"Volume: {serialNumber}", $"Exception: {exception}");
             }
 
@@ -109,14 +109,13 @@ namespace WindowsFirewallControl.Utils
                 // A zero return means the call failed, so the serial stays empty.
                 if (logString != 0)
                 {
-                    // Hex formatting drops leading zeros, so a serial below 0x10000000 gives fewer
-                    // than eight digits and fails the caller's length check.
-                    serialNumber = serNum.ToString("X");
+                    // Eight hex digits keep leading zeros, as the WMI path gives them.
+                    serialNumber = serNum.ToString("X8");
                 }
             }
             catch (Exception exception)
             {
-                Log.Warning(204, "Message: Failed to retrieve the Installation ID using Interop.",
+                Logger.Log.Warning(204, "Message: Failed to retrieve the Installation ID using Interop.",
                     $"Volume: {serialNumber}", $"Exception: {exception}");
             }
 
