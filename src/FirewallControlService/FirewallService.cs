@@ -228,9 +228,9 @@ namespace FirewallControlService
 
         private static void CreateNewRuleFormString(WindowsFirewallControl.RuleDataExt ruleDataExt, string applicationName)
         {
-            if (applicationName.Contains(@"\"))
+            if (applicationName.StartsWith(@"\device\mup\", StringComparison.OrdinalIgnoreCase))
             {
-                ruleDataExt.ApplicationName = @"\\?\" + applicationName.Substring(11, applicationName.Length - 11);
+                ruleDataExt.ApplicationName = @"\\?\UNC" + applicationName.Substring(11, applicationName.Length - 11);
                 ruleDataExt.Name = CreateRuleNameFromPath(ruleDataExt.ApplicationName);
                 return;
             }
@@ -272,7 +272,7 @@ namespace FirewallControlService
             for (char c = 'C'; c <= 'Z'; c++)
             {
                 string drivePath;
-                drivePath = c + ":\\";
+                drivePath = c + ":";
                 if (string.Compare(QueryDosDeviceCommand(drivePath), fileName, true) == 0)
                 {
                     return drivePath;
@@ -474,6 +474,8 @@ namespace FirewallControlService
                             {
                                 zip.AddFile(WindowsFirewallControl.ZipStorer.Compression.Deflate, tempFileName, guidString, string.Empty);
                             }
+
+                            File.Delete(tempFileName);
                         }
                     }
 
@@ -618,8 +620,7 @@ namespace FirewallControlService
             {
                 if (enabled)
                 {
-                    CreateShellLinkEntries(filePath);
-                    return true;
+                    return CreateShellLinkEntries(filePath);
                 }
                 else if (!enabled)
                 {
@@ -633,35 +634,52 @@ namespace FirewallControlService
             {
                 if (enabled)
                 {
-                    CreateShellLinkEntries(filePath);
-                    return true;
+                    return CreateShellLinkEntries(filePath);
                 }
             }
 
             return false;
         }
 
-        private void CreateShellLinkEntries(string filePath)
+        private bool CreateShellLinkEntries(string filePath)
         {
             try
             {
+                if (!IsInServiceFolder(filePath))
+                {
+                    return false;
+                }
+
                 registryKey = Registry.ClassesRoot.CreateSubKey("exefile\\shell\\Unblock with Windows Firewall Control");
                 registryKey.SetValue("", filePath + " /UNBLOCK \"%1\"");
 
                 registryKey = Registry.ClassesRoot.CreateSubKey("exefile\\shell\\Unblock with Windows Firewall Control\\Command");
-                registryKey.SetValue("DelegateExecute", filePath + @" /UNBLOCK ""%1""");
+                registryKey.SetValue("", filePath + @" /UNBLOCK ""%1""");
 
                 registryKey = Registry.ClassesRoot.CreateSubKey("exefile\\shell\\Block with Windows Firewall Control");
                 registryKey.SetValue("", filePath + " /BLOCK \"%1\"");
 
                 registryKey = Registry.ClassesRoot.CreateSubKey("exefile\\shell\\Block with Windows Firewall Control\\Command");
-                registryKey.SetValue("DelegateExecute", filePath + " /BLOCK \"%1\"");
+                registryKey.SetValue("", filePath + " /BLOCK \"%1\"");
+                return true;
             }
-            catch { }
+            catch
+            {
+                return false;
+            }
         }
         #endregion
 
         #region Startup Integration Functions
+
+        /// <summary>
+        /// Whether the file lies in the service's folder, beside the client's files that lock mode guards.
+        /// Shortcuts and shell verbs written for all users point only there.
+        /// </summary>
+        private static bool IsInServiceFolder(string file)
+        {
+            return string.Compare(Path.GetDirectoryName(Path.GetFullPath(file.Trim('"'))), AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\'), true) == 0;
+        }
 
         public bool GetStartWithWindows()
         {
@@ -681,8 +699,7 @@ namespace FirewallControlService
             {
                 if (enabled)
                 {
-                    CreateNewShortcut(filePath + @"\wfc.exe", startupFolder);
-                    return true;
+                    return CreateNewShortcut(filePath + @"\wfc.exe", startupFolder);
                 }
                 else if (!enabled && File.Exists(startupFolder + "\\Windows Firewall Control.lnk"))
                 {
@@ -1116,6 +1133,10 @@ namespace FirewallControlService
             {
                 CreateCachedRulesCollection();
             }
+            else
+            {
+                CreateCachedCollectionForCheck();
+            }
 
             return true;
         }
@@ -1299,7 +1320,7 @@ namespace FirewallControlService
                     firewallRule.RemoteAddresses = ruleData.RemoteAddresses;
                 }
 
-                firewallRule.Protocol = (int)NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_ANY;
+                firewallRule.Protocol = 58;
             }
             else
             {
@@ -1360,6 +1381,11 @@ namespace FirewallControlService
 
         public bool CreateNewShortcut(string filePath, string shortcutPath)
         {
+            if (!IsInServiceFolder(filePath))
+            {
+                return false;
+            }
+
             WshShell wshShell = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8"))) as WshShell;
             IWshShortcut shortcutLink = wshShell.CreateShortcut(shortcutPath + "\\Windows Firewall Control.lnk") as IWshShortcut;
             shortcutLink.TargetPath = filePath;
@@ -1376,7 +1402,11 @@ namespace FirewallControlService
             string Version = info.ProductVersion;
             int result = 0;
 
-            result = string.Compare(version, Version);
+            if (System.Version.TryParse(version, out System.Version newVersion))
+            {
+                result = newVersion.CompareTo(System.Version.Parse(Version));
+            }
+
             if (result == 1)
             {
                 return true;
@@ -1437,7 +1467,7 @@ namespace FirewallControlService
 
         private void DeleteWindowsDefenderRules()
         {
-            firewallPolicy.Rules.Remove("Block-Only-For-Windows-Defender");
+            firewallPolicy.Rules.Remove("Windows Firewall Control supports Lock Mode");
         }
 
         private static string CreateRuleNameFromPath(string _path)
@@ -2330,7 +2360,7 @@ namespace FirewallControlService
 
             try
             {
-                List<WindowsFirewallControl.RuleData> collection = rulesCollection.FindAll(item => item.Action == "Allow" && item.Enabled == "Enabled" && item.Direction == "Outbound");
+                List<WindowsFirewallControl.RuleData> collection = rulesCollection.FindAll(item => item.Action == "Block" && item.Enabled == "Enabled" && item.Direction == "Outbound");
 
                 if (!object.ReferenceEquals(collection, null))
                 {
@@ -2374,7 +2404,7 @@ namespace FirewallControlService
 
         public WindowsFirewallControl.Profile GetProfile()
         {
-            WindowsFirewallControl.RuleData result = ruleCollectionCached.FirstOrDefault(item => item.Name == "Windows Firewall Control supports Lock Mode - This is a dummy rule and should not be removed");
+            WindowsFirewallControl.RuleData result = rulesCollection.FirstOrDefault(item => item.Name == "Windows Firewall Control supports Lock Mode");
 
             if (!object.ReferenceEquals(result, null))
             {
@@ -2538,11 +2568,11 @@ namespace FirewallControlService
 
                 if (firstRuleID == 5157)
                 {
-                    arguments = @"sethkey ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\Dot3"" v Block type=dword data=" + _Status;
+                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\Dot3"" /v Block /t REG_DWORD /d " + _Status + " /f";
                 }
                 else
                 {
-                    arguments = @"sethkey ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\PersistentPolicyStore\Dot3"" v Block type=dword data=" + _Status;
+                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\PersistentPolicyStore\Dot3"" /v Block /t REG_DWORD /d " + _Status + " /f";
                 }
 
                 StartCMDProcess(System.Environment.SystemDirectory + @"\reg.exe", arguments);

@@ -17,7 +17,7 @@ namespace WindowsFirewallControl.Utils
             if (RunHidden("takeown.exe", $"/f \"{path}\"") == 0)
             {
                 // Grants or removes full control for SYSTEM, depending on value.
-                RunHidden("icacls.exe", $"\"{path}\" /{(value ? "grant" : "remove")} SYSTEM:F");
+                RunHidden("icacls.exe", $"\"{path}\" /{(value ? "grant SYSTEM:F" : "remove SYSTEM")}");
             }
         }
 
