@@ -373,15 +373,15 @@ namespace FirewallControlService
 
         private static string CheckForSignature(string applicationName)
         {
-            if (a.SignatureChecker.VerifyEmbeddedSignature(applicationName))
+            if (WindowsFirewallControl.Utils.SignatureChecker.VerifyEmbeddedSignature(applicationName))
             {
-                if (!a.SignatureChecker.CheckCertificateRevocation(applicationName))
+                if (!WindowsFirewallControl.Utils.SignatureChecker.CheckCertificateRevocation(applicationName))
                 {
-                    return "Signed (" + a.SignatureChecker.certSubjectName + ")";
+                    return "Signed (" + WindowsFirewallControl.Utils.SignatureChecker.certSubjectName + ")";
                 }
                 else
                 {
-                    return "Signed (" + a.SignatureChecker.certSubjectName + ") - Certificate Revoked";
+                    return "Signed (" + WindowsFirewallControl.Utils.SignatureChecker.certSubjectName + ") - Certificate Revoked";
                 }
             }
             else

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 
-namespace a
+namespace WindowsFirewallControl.Utils
 {
     /// <summary>
     /// Authenticode checks for the executables named in blocked-connection notifications.
