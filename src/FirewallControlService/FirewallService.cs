@@ -78,11 +78,11 @@ namespace FirewallControlService
                         new ServiceHost(typeof(FirewallService),
                             new Uri("net.pipe://localhost"));
 
-            NetNamedPipeBinding target = new NetNamedPipeBinding();
-            target.ReceiveTimeout = TimeSpan.MaxValue;
-            target.CloseTimeout = TimeSpan.MaxValue;
+            NetNamedPipeBinding binding = new NetNamedPipeBinding();
+            binding.ReceiveTimeout = TimeSpan.MaxValue;
+            binding.CloseTimeout = TimeSpan.MaxValue;
 
-            serviceHost.AddServiceEndpoint(typeof(WindowsFirewallControl.IProxy), target, "WindowsFirewallControl");
+            serviceHost.AddServiceEndpoint(typeof(WindowsFirewallControl.IProxy), binding, "WindowsFirewallControl");
             serviceHost.CloseTimeout = TimeSpan.MaxValue;
 
             try
@@ -148,7 +148,7 @@ namespace FirewallControlService
                     {
                         WaitCallback waitCallback = null;
                         WindowsFirewallControl.RuleDataExt ruleDataExt = new WindowsFirewallControl.RuleDataExt();
-                        CreateNewRuleFormString(ruleDataExt, arg.EventRecord.Properties[1].Value.ToString());
+                        CreateNewRuleFromString(ruleDataExt, arg.EventRecord.Properties[1].Value.ToString());
                         ruleDataExt.ProcessId = arg.EventRecord.Properties[0].Value.ToString();
                         ruleDataExt.Direction = ParseDirection(arg.EventRecord.Properties[2].Value.ToString());
                         ruleDataExt.LocalAddresses = arg.EventRecord.Properties[3].Value.ToString();
@@ -183,9 +183,9 @@ namespace FirewallControlService
             }
         }
 
-        internal string NormalizeProtocol(string _RuleProtocol)
+        internal string NormalizeProtocol(string protocol)
         {
-            switch (_RuleProtocol)
+            switch (protocol)
             {
                 case "17":
                     return "UDP";
@@ -194,13 +194,13 @@ namespace FirewallControlService
                 case "256":
                     return "Any";
                 default:
-                    return _RuleProtocol;
+                    return protocol;
             }
         }
 
-        internal string ParseDirection(string _RuleDirection)
+        internal string ParseDirection(string direction)
         {
-            switch (_RuleDirection)
+            switch (direction)
             {
                 case "%%14593":
                     return "Outbound";
@@ -226,7 +226,7 @@ namespace FirewallControlService
             catch { }
         }
 
-        private static void CreateNewRuleFormString(WindowsFirewallControl.RuleDataExt ruleDataExt, string applicationName)
+        private static void CreateNewRuleFromString(WindowsFirewallControl.RuleDataExt ruleDataExt, string applicationName)
         {
             if (applicationName.StartsWith(@"\device\mup\", StringComparison.OrdinalIgnoreCase))
             {
@@ -267,13 +267,13 @@ namespace FirewallControlService
             }
         }
 
-        private static string LookupDriveLetter(string fileName)
+        private static string LookupDriveLetter(string devicePath)
         {
             for (char c = 'C'; c <= 'Z'; c++)
             {
                 string drivePath;
                 drivePath = c + ":";
-                if (string.Compare(QueryDosDeviceCommand(drivePath), fileName, true) == 0)
+                if (string.Compare(QueryDosDeviceCommand(drivePath), devicePath, true) == 0)
                 {
                     return drivePath;
                 }
@@ -815,29 +815,29 @@ namespace FirewallControlService
         {
             try
             {
-                string ApplicationToExecute = string.Empty;
+                string applicationToExecute = string.Empty;
 
                 if (option == 0)
                 {
-                    ApplicationToExecute = System.Environment.SystemDirectory + @"\taskkill.exe";
+                    applicationToExecute = System.Environment.SystemDirectory + @"\taskkill.exe";
                 }
 
                 if (option == 1)
                 {
-                    ApplicationToExecute = System.Environment.SystemDirectory + @"\dism.exe";
+                    applicationToExecute = System.Environment.SystemDirectory + @"\dism.exe";
                 }
 
                 if (option == 2)
                 {
-                    ApplicationToExecute = System.Environment.SystemDirectory + @"\slmgr.vbs";
+                    applicationToExecute = System.Environment.SystemDirectory + @"\slmgr.vbs";
                 }
 
                 if (option == 3)
                 {
-                    ApplicationToExecute = System.Environment.SystemDirectory + @"\sc.exe";
+                    applicationToExecute = System.Environment.SystemDirectory + @"\sc.exe";
                 }
 
-                WindowsFirewallControl.NativeMethods.StartProcessAndBypassUAC(ApplicationToExecute, out WindowsFirewallControl.NativeMethods.PROCESS_INFORMATION procInfo);
+                WindowsFirewallControl.NativeMethods.StartProcessAndBypassUAC(applicationToExecute, out WindowsFirewallControl.NativeMethods.PROCESS_INFORMATION procInfo);
                 return true;
             }
             catch
@@ -846,9 +846,9 @@ namespace FirewallControlService
             }
         }
 
-        internal string FormatProfiles(int _InterfaceType)
+        internal string FormatProfiles(int profiles)
         {
-            switch (_InterfaceType)
+            switch (profiles)
             {
                 case int.MaxValue:
                     return "All";
@@ -867,13 +867,13 @@ namespace FirewallControlService
                 case 7:
                     return "All";
                 default:
-                    return _InterfaceType.ToString();
+                    return profiles.ToString();
             }
         }
 
-        internal int ParseProfiles(string _InterfaceType)
+        internal int ParseProfiles(string profiles)
         {
-            switch (_InterfaceType)
+            switch (profiles)
             {
                 case "All":
                     return int.MaxValue;
@@ -894,9 +894,9 @@ namespace FirewallControlService
             }
         }
 
-        internal string FormatDirection(NET_FW_RULE_DIRECTION_ Direction)
+        internal string FormatDirection(NET_FW_RULE_DIRECTION_ direction)
         {
-            if (Direction != NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN)
+            if (direction != NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN)
             {
                 return "Outbound";
             }
@@ -904,9 +904,9 @@ namespace FirewallControlService
             return "Inbound";
         }
 
-        internal string FormatAction(NET_FW_ACTION_ Action)
+        internal string FormatAction(NET_FW_ACTION_ action)
         {
-            if (Action != NET_FW_ACTION_.NET_FW_ACTION_ALLOW)
+            if (action != NET_FW_ACTION_.NET_FW_ACTION_ALLOW)
             {
                 return "Block";
             }
@@ -914,9 +914,9 @@ namespace FirewallControlService
             return "Allow";
         }
 
-        internal string FormatEnabled(bool Status)
+        internal string FormatEnabled(bool enabled)
         {
-            if (!Status)
+            if (!enabled)
             {
                 return "Disabled";
             }
@@ -924,42 +924,42 @@ namespace FirewallControlService
             return "Enabled";
         }
 
-        internal string LocalizeGroupName(string Group)
+        internal string LocalizeGroupName(string group)
         {
 
-            if (Group != null)
+            if (group != null)
             {
-                switch (Group)
+                switch (group)
                 {
                     case WindowsFirewallControl.GroupNames.BranchCache:
                     case WindowsFirewallControl.GroupNames.Connect:
-                        return Group;
+                        return group;
                     default:
                         string value = string.Empty;
-                        WindowsFirewallControl.GroupValues.TryGetValue(Group, out value);
+                        WindowsFirewallControl.GroupValues.TryGetValue(group, out value);
                         if (value != null)
                             return value;
                         else
-                            return Group;
+                            return group;
                 }
             }
 
-            return Group;
+            return group;
         }
 
-        internal string NullIfAny(string GetLocalPort)
+        internal string NullIfAny(string ports)
         {
-            if (GetLocalPort == "*")
+            if (ports == "*")
             {
                 return null;
             }
 
-            return GetLocalPort;
+            return ports;
         }
 
-        internal string FormatProtocol(int Protocol)
+        internal string FormatProtocol(int protocol)
         {
-            switch (Protocol)
+            switch (protocol)
             {
                 case 1:
                     return "ICMPv4";
@@ -978,18 +978,18 @@ namespace FirewallControlService
                 case 256:
                     return "Any";
                 default:
-                    return Protocol.ToString();
+                    return protocol.ToString();
             }
         }
 
-        internal string CleanRemoteAddresses(string Address)
+        internal string CleanRemoteAddresses(string addresses)
         {
-            if (Address == "*")
+            if (addresses == "*")
             {
                 return null;
             }
 
-            return Regex.Replace(Address, @"\A\s+|\s+\z", "");
+            return Regex.Replace(addresses, @"\A\s+|\s+\z", "");
         }
         #endregion
 
@@ -1397,14 +1397,14 @@ namespace FirewallControlService
 
         public bool CanUpdate(string version)
         {
-            Assembly ThisAssembly = Assembly.GetExecutingAssembly();
-            FileVersionInfo info = FileVersionInfo.GetVersionInfo(ThisAssembly.Location);
-            string Version = info.ProductVersion;
+            Assembly thisAssembly = Assembly.GetExecutingAssembly();
+            FileVersionInfo info = FileVersionInfo.GetVersionInfo(thisAssembly.Location);
+            string productVersion = info.ProductVersion;
             int result = 0;
 
             if (System.Version.TryParse(version, out System.Version newVersion))
             {
-                result = newVersion.CompareTo(System.Version.Parse(Version));
+                result = newVersion.CompareTo(System.Version.Parse(productVersion));
             }
 
             if (result == 1)
@@ -1465,17 +1465,17 @@ namespace FirewallControlService
             }
         }
 
-        private void DeleteWindowsDefenderRules()
+        private void DeleteHighProfileRule()
         {
             firewallPolicy.Rules.Remove("Windows Firewall Control supports Lock Mode");
         }
 
-        private static string CreateRuleNameFromPath(string _path)
+        private static string CreateRuleNameFromPath(string path)
         {
             try
             {
-                FileVersionInfo VersionInfo = FileVersionInfo.GetVersionInfo(_path);
-                return VersionInfo.FileDescription.Trim();
+                FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(path);
+                return versionInfo.FileDescription.Trim();
             }
             catch
             {
@@ -2306,9 +2306,9 @@ namespace FirewallControlService
             ruleHandles.Clear();
             rulesCollection.Clear();
             rulesCollection.TrimExcess();
-            INetFwRules WindowsFirewallSetRules = firewallPolicy.Rules;
+            INetFwRules firewallRules = firewallPolicy.Rules;
 
-            foreach (INetFwRule rule in WindowsFirewallSetRules)
+            foreach (INetFwRule rule in firewallRules)
             {
                 dictionaryID = rule.GetHashCode();
                 ruleHandles.Add(dictionaryID, rule);
@@ -2472,7 +2472,7 @@ namespace FirewallControlService
 
                     if (currentProfile == WindowsFirewallControl.Profile.High)
                     {
-                        DeleteWindowsDefenderRules();
+                        DeleteHighProfileRule();
                     }
 
                     StartCMDProcess(System.Environment.SystemDirectory + @"\sc.exe", "config mpsSvc start= demand");
@@ -2487,7 +2487,7 @@ namespace FirewallControlService
 
                     if (currentProfile == WindowsFirewallControl.Profile.High)
                     {
-                        DeleteWindowsDefenderRules();
+                        DeleteHighProfileRule();
                     }
 
                     StartCMDProcess(System.Environment.SystemDirectory + @"\sc.exe", "config mpsSvc start= auto");
@@ -2502,7 +2502,7 @@ namespace FirewallControlService
 
                     if (currentProfile == WindowsFirewallControl.Profile.High)
                     {
-                        DeleteWindowsDefenderRules();
+                        DeleteHighProfileRule();
                     }
 
                     StartCMDProcess(System.Environment.SystemDirectory + @"\sc.exe", "config mpsSvc start= auto");
@@ -2563,21 +2563,21 @@ namespace FirewallControlService
 
             if (serviceName == "Windows Firewall Control")
             {
-                string _Status = level == WindowsFirewallControl.NotificationLevel.Disabled ? "0" : "1";
+                string status = level == WindowsFirewallControl.NotificationLevel.Disabled ? "0" : "1";
                 string arguments = string.Empty;
 
                 if (firstRuleID == 5157)
                 {
-                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\Dot3"" /v Block /t REG_DWORD /d " + _Status + " /f";
+                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\Dot3"" /v Block /t REG_DWORD /d " + status + " /f";
                 }
                 else
                 {
-                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\PersistentPolicyStore\Dot3"" /v Block /t REG_DWORD /d " + _Status + " /f";
+                    arguments = @"add ""HKLM\System\CurrentControlSet\Services\BFE\Parameters\Policy\PersistentPolicyStore\Dot3"" /v Block /t REG_DWORD /d " + status + " /f";
                 }
 
                 StartCMDProcess(System.Environment.SystemDirectory + @"\reg.exe", arguments);
 
-                if (_Status == "1")
+                if (status == "1")
                 {
                     timer.Enabled = true;
                 }
