@@ -146,7 +146,6 @@ namespace FirewallControlService
                 {
                     try
                     {
-                        WaitCallback waitCallback = null;
                         WindowsFirewallControl.RuleDataExt ruleDataExt = new WindowsFirewallControl.RuleDataExt();
                         CreateNewRuleFromString(ruleDataExt, arg.EventRecord.Properties[1].Value.ToString());
                         ruleDataExt.ProcessId = arg.EventRecord.Properties[0].Value.ToString();
@@ -171,9 +170,7 @@ namespace FirewallControlService
 
                                     ruleDataExt.Signed = CheckForSignature(ruleDataExt.ApplicationName);
 
-                                    if (waitCallback == null)
-                                        waitCallback = state => callbackChannel.ProxyCallback(ruleDataExt);
-                                    ThreadPool.QueueUserWorkItem(waitCallback);
+                                    ThreadPool.QueueUserWorkItem(state => callbackChannel.ProxyCallback(ruleDataExt));
                                 }
                             }
                         }
@@ -244,10 +241,9 @@ namespace FirewallControlService
 
             try
             {
-                if (!object.ReferenceEquals(applicationName, null))
+                if (applicationName != null)
                 {
-                    string drive;
-                    drive = applicationName.Substring(23, 1);
+                    string drive = applicationName.Substring(23, 1);
                     if (drive == @"\")
                     {
                         drive = applicationName.Substring(0, 23);
@@ -271,8 +267,7 @@ namespace FirewallControlService
         {
             for (char c = 'C'; c <= 'Z'; c++)
             {
-                string drivePath;
-                drivePath = c + ":";
+                string drivePath = c + ":";
                 if (string.Compare(QueryDosDeviceCommand(drivePath), devicePath, true) == 0)
                 {
                     return drivePath;
@@ -459,8 +454,7 @@ namespace FirewallControlService
                     {
                         if (File.Exists(f))
                         {
-                            Guid guid = Guid.NewGuid();
-                            string guidString = guid.ToString();
+                            string guidString = Guid.NewGuid().ToString();
                             string tempFileName = Path.GetDirectoryName(f) + "\\" + guidString + ".temp";
 
                             FileAccessHelper.SecureFileStorage.UnprotectFile(f);
@@ -510,7 +504,7 @@ namespace FirewallControlService
 
                             foreach (string f in files)
                             {
-                                string guid = System.Guid.NewGuid().ToString();
+                                string guid = Guid.NewGuid().ToString();
                                 string tempFileName = Path.GetDirectoryName(f) + "\\" + guid + ".temp";
 
                                 if (File.Exists(f))
@@ -583,7 +577,7 @@ namespace FirewallControlService
 
                     if (managementObject["State"].ToString() == "Running")
                     {
-                        return wmi.Single(p => p.Key == service).Value;
+                        return wmi[service];
                     }
                 }
             }
@@ -837,7 +831,7 @@ namespace FirewallControlService
                     applicationToExecute = System.Environment.SystemDirectory + @"\sc.exe";
                 }
 
-                WindowsFirewallControl.NativeMethods.StartProcessAndBypassUAC(applicationToExecute, out WindowsFirewallControl.NativeMethods.PROCESS_INFORMATION procInfo);
+                WindowsFirewallControl.NativeMethods.StartProcessAndBypassUAC(applicationToExecute, out _);
                 return true;
             }
             catch
@@ -935,8 +929,7 @@ namespace FirewallControlService
                     case WindowsFirewallControl.GroupNames.Connect:
                         return group;
                     default:
-                        string value = string.Empty;
-                        WindowsFirewallControl.GroupValues.TryGetValue(group, out value);
+                        WindowsFirewallControl.GroupValues.TryGetValue(group, out string value);
                         if (value != null)
                             return value;
                         else
@@ -1173,7 +1166,7 @@ namespace FirewallControlService
                     firewallRule = ruleHandles[ruleData.Hash];
                 }
 
-                if (!object.ReferenceEquals(null, firewallRule))
+                if (firewallRule != null)
                 {
                     firewallRule.ApplicationName = ruleData.ApplicationName;
                     firewallRule.Name = ruleData.Name;
@@ -2302,7 +2295,6 @@ namespace FirewallControlService
 
         private void LoadRules()
         {
-            int dictionaryID = 0;
             ruleHandles.Clear();
             rulesCollection.Clear();
             rulesCollection.TrimExcess();
@@ -2310,7 +2302,7 @@ namespace FirewallControlService
 
             foreach (INetFwRule rule in firewallRules)
             {
-                dictionaryID = rule.GetHashCode();
+                int dictionaryID = rule.GetHashCode();
                 ruleHandles.Add(dictionaryID, rule);
                 rulesCollection.Add(new WindowsFirewallControl.RuleData()
                 {
@@ -2340,7 +2332,7 @@ namespace FirewallControlService
             {
                 List<WindowsFirewallControl.RuleData> collection = rulesCollection.FindAll(item => item.Direction == "Inbound" && item.Action == "Allow" && item.Enabled == "Enabled");
 
-                if (!object.ReferenceEquals(collection, null))
+                if (collection != null)
                 {
                     if (collection.Count() > 0)
                     {
@@ -2362,7 +2354,7 @@ namespace FirewallControlService
             {
                 List<WindowsFirewallControl.RuleData> collection = rulesCollection.FindAll(item => item.Action == "Block" && item.Enabled == "Enabled" && item.Direction == "Outbound");
 
-                if (!object.ReferenceEquals(collection, null))
+                if (collection != null)
                 {
                     if (collection.Count() > 0)
                     {
@@ -2378,13 +2370,11 @@ namespace FirewallControlService
 
         private void RemoveObsoleteRules()
         {
-            List<INetFwRule> renamedRules = new List<INetFwRule>();
             foreach (INetFwRule rule in firewallPolicy.Rules)
             {
                 if (rule.Grouping == "@CheckMe.com,-204")
                 {
                     rule.Name = "Windows Firewall Control rule to remove";
-                    renamedRules.Add(rule);
                 }
             }
 
@@ -2406,7 +2396,7 @@ namespace FirewallControlService
         {
             WindowsFirewallControl.RuleData result = rulesCollection.FirstOrDefault(item => item.Name == "Windows Firewall Control supports Lock Mode");
 
-            if (!object.ReferenceEquals(result, null))
+            if (result != null)
             {
                 currentProfile = WindowsFirewallControl.Profile.High;
                 return currentProfile;
@@ -2642,7 +2632,6 @@ namespace FirewallControlService
 
         public bool SetNotificationSound(bool enabled)
         {
-            bool enabledConst = true;
             registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\FwcMgmt\\Config");
 
             switch (enabled)
@@ -2650,7 +2639,7 @@ namespace FirewallControlService
                 case false:
                     registryKey.SetValue("NotificationSound", 0, RegistryValueKind.DWord);
                     break;
-                case true when enabled == enabledConst:
+                case true:
                     registryKey.SetValue("NotificationSound", 1, RegistryValueKind.DWord);
                     break;
             }
