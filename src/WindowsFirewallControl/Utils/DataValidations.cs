@@ -16,7 +16,7 @@ namespace WindowsFirewallControl.Utils
         {
             // Entries are separated by commas. A single address must match exactly, and an "a-b"
             // range includes both ends.
-            var ipNum = IpToInt32(ipToCheck);
+            var ipNum = IpToNumber(ipToCheck);
 
             foreach (var ip in ipRange.Split(','))
             {
@@ -25,12 +25,12 @@ namespace WindowsFirewallControl.Utils
                 switch (addresses.Count())
                 {
                     case 1:
-                        if (IpToInt32(addresses[0]) == ipNum)
+                        if (IpToNumber(addresses[0]) == ipNum)
                             return true;
                         break;
 
                     case 2:
-                        if (IpToInt32(addresses[0]) <= ipNum && ipNum <= IpToInt32(addresses[1]))
+                        if (IpToNumber(addresses[0]) <= ipNum && ipNum <= IpToNumber(addresses[1]))
                             return true;
                         break;
                 }
@@ -114,7 +114,7 @@ namespace WindowsFirewallControl.Utils
         }
 
 
-        private static double? IpToInt32(string ipAddress)
+        private static double? IpToNumber(string ipAddress)
         {
             var ipArr = ipAddress.Split('.');
             if (ipArr.Length != 4) return 0.0;
