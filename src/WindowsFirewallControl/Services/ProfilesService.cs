@@ -1,5 +1,3 @@
-using WindowsFirewallControl.Enums;
-
 namespace WindowsFirewallControl.Services
 {
     internal class ProfilesService
