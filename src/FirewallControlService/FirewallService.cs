@@ -677,7 +677,7 @@ namespace FirewallControlService
 
         public bool GetStartWithWindows()
         {
-            if (File.Exists(startupFolder + @"\\Windows Firewall Control.lnk"))
+            if (File.Exists(startupFolder + "\\Windows Firewall Control.lnk"))
             {
                 return true;
             }
